@@ -338,11 +338,12 @@ namespace WindowHider
 			TopMost = false;
 			Settings dlg = new Settings();
 			dlg.Opacity = this.Opacity;
-			// Indexes 0 and 1 rely on the add order hide, toggle, rename; all keys share one
+			// Indexes 0, 1 and 2 rely on the add order hide, toggle, rename; all keys share one
 			// modifier set.
 			dlg.Modifiers = HotKeys.HotKey(0).Modifiers;
 			dlg.HideKey = HotKeys.HotKey(0).VirtualKey;
 			dlg.ToggleKey = HotKeys.HotKey(1).VirtualKey;
+			dlg.RenameKey = HotKeys.HotKey(2).VirtualKey;
 			if(dlg.ShowDialog() == DialogResult.OK)
 			{
 				// Old keys are released before new ones with the same ids are added.
