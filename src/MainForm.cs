@@ -279,6 +279,7 @@ namespace WindowHider
 		{
 			// TopMost is turned off so the chooser dialog is not covered by this form.
 			this.TopMost = false;
+			coverup = null;
 			if(CoverBox.Checked)
 			{
 				Chooser dlg = new Chooser();
@@ -288,9 +289,8 @@ namespace WindowHider
 				else
 				{
 					// Unchecking fires this handler again, but with Checked false it skips
-					// straight to restoring TopMost.
+					// the chooser.
 					CoverBox.Checked = false;
-					coverup = null;
 				}
 			}
 			this.TopMost = true;

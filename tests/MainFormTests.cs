@@ -153,6 +153,8 @@ namespace WindowHider.Tests
 			Assert.Equal(Field<Window>("coverup").hWnd, GetForegroundWindow());
 			HotKey(13);
 			Assert.True(Listed.Visible);
+			box.Checked = false;
+			Assert.Null(Field<Window>("coverup"));
 			HotKey(13, 0x0100);
 			Assert.True(Listed.Visible);
 
