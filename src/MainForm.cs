@@ -220,6 +220,7 @@ namespace WindowHider
 				}
 				VisListBox.EndUpdate();
 			}
+			dlg.Dispose();
 			this.TopMost = true;
 		}
 
@@ -292,6 +293,7 @@ namespace WindowHider
 					// the chooser.
 					CoverBox.Checked = false;
 				}
+				dlg.Dispose();
 			}
 			this.TopMost = true;
 		}
@@ -354,6 +356,7 @@ namespace WindowHider
 				SerializeHotKeys();
 				Opacity = dlg.Opacity;
 			}
+			dlg.Dispose();
 			TopMost = true;
 		}
 

@@ -218,7 +218,7 @@ static void *listen_keys(void *unused)
 					msg.xclient.data.l[2] = keys[i].id;
 					msg.xclient.data.l[3] = keys[i].lparam;
 					XSendEvent(kdpy, keys[i].hwnd, False, NoEventMask, &msg);
-					/* Ends the grab at once, so that the key releases reach the focused program. */
+					/* Ends the grab at once, so the key releases reach the focused program. */
 					XUngrabKeyboard(kdpy, CurrentTime);
 				}
 		}

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace WindowHider.Tests
 {
-	// Runs on an X display (xvfb-run); the windows acted on are test forms shown there.
+	// Runs on an X display (xvfb-run) and acts on test forms shown there.
 	public class MainFormTests : IDisposable
 	{
 		private MainForm form = new MainForm();
